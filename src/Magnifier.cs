@@ -87,7 +87,7 @@ namespace ColorDemagnifier
                         { 0.0f, 0.0f, 1.0f },
                     }
                 };
-                if (!NativeMethods.MagSetWindowTransform(magHandle, ref matrix)) {
+                if (!NativeMethods.MagSetWindowTransform(magHandle, matrix.v)) {
                     throw new ApplicationException(
                                             "MagSetWindowTransform() failed");
                 }
@@ -120,7 +120,7 @@ namespace ColorDemagnifier
 
         public void UpdateEffect(NativeMethods.MAGCOLOREFFECT effect)
         {
-            if (!NativeMethods.MagSetColorEffect(magHandle, ref effect)) {
+            if (!NativeMethods.MagSetColorEffect(magHandle, effect.transform)) {
                 throw new ApplicationException("MagSetColorEffect() failed");
             }
             if (!NativeMethods.InvalidateRect(magHandle, IntPtr.Zero, false)) {

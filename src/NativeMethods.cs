@@ -133,8 +133,10 @@ namespace ColorDemagnifier
         public static extern bool MagInitialize();
 
 
+        // The matrices go as float[,], a pointer to their row-major data, because Mono can't
+        // marshal a struct whose float[,] field is a ByValArray.
         [DllImport("magnification.dll", SetLastError = true)]
-        public static extern bool MagSetColorEffect(IntPtr hWnd, ref MAGCOLOREFFECT pEffect);
+        public static extern bool MagSetColorEffect(IntPtr hWnd, float[,] pEffect);
 
         [StructLayout(LayoutKind.Sequential)]
         public struct RECT
@@ -167,7 +169,7 @@ namespace ColorDemagnifier
         [DllImport("magnification.dll", SetLastError = true)]
         public static extern bool MagSetWindowTransform(
                                             IntPtr hWnd,
-                                            ref MAGTRANSFORM pTransform);
+                                            float[,] pTransform);
 
         [DllImport("magnification.dll", SetLastError = true)]
         public static extern bool MagUninitialize();

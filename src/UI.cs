@@ -185,6 +185,13 @@ namespace ColorDemagnifier{
 		}
 		
 		/// <summary>
+		/// Keeps the width at least MinimumSize.Width, which Mono ignores for an AutoSize form.
+		/// </summary>
+		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified) {
+			base.SetBoundsCore(x, y, Math.Max(width, MinimumSize.Width), height, specified);
+		}
+		
+		/// <summary>
 		/// Clean up any resources being used.
 		/// </summary>
 		protected override void Dispose(bool disposing) {
