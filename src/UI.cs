@@ -55,8 +55,9 @@ namespace ColorDemagnifier{
 				lens.GoTopmostWithoutFocus();
 				
 				// When full screen, the lens does not move, so the source stays put and only a
-				// redraw is needed.
-				if (lens.WindowState == FormWindowState.Maximized) {
+				// redraw is needed. Full screen is told by the missing border: Mono on 64-bit never
+				// reads WindowState back as Maximized.
+				if (lens.FormBorderStyle == FormBorderStyle.None) {
 					mag.Invalidate();
 					return;
 				}
@@ -97,7 +98,8 @@ namespace ColorDemagnifier{
 			modes.ChoiceChanged +=
 				delegate(object sender, EventArgs e) {
 					// Resizing and showing the lens can take focus away; it is given back only if
-					// this form had it.
+					// this form had it. Activate, unlike Focus, also wins it back under Mono, where
+					// the lens is activated by the window manager after this handler.
 					bool hadFocus = Focused;
 					lens.SetFullScreen(fullscreen.Checked);
 					lens.Visible = !nolens.Checked;
@@ -113,7 +115,7 @@ namespace ColorDemagnifier{
 					// Click-through is set again after the lens changes, as in the constructor.
 					mag.SetClickThroughMode(lens, true);
 					
-					if(hadFocus) Focus();
+					if(hadFocus) Activate();
 				};
 			// Clicking the item goes through MenuItemGroup, so the default also runs the
 			// ChoiceChanged handler above.
