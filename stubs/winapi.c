@@ -220,37 +220,33 @@ int MagSetWindowSource(Window w, RECT source)
     return 1;
 }
 
-static void print_matrix(const char *name, const float *v, int n)
+/*
+ * Keeps a magnifier's transform (9 numbers) or colour effect (25 numbers) and, since the
+ * magnifier's drawing is not rebuilt, writes them to stderr as one line.
+ */
+static int keep_matrix(Window w, const char *name, const float *v, int effect)
 {
-    int i;
+    int i = find_magnifier(w);
+    int j, n = effect ? 25 : 9;
 
+    if (i < 0) {
+        return 0;
+    }
+    memcpy(effect ? magnifiers[i].effect : magnifiers[i].transform, v, n * sizeof *v);
     fprintf(stderr, "%s:", name);
-    for (i = 0; i < n; i++) {
-        fprintf(stderr, " %g", v[i]);
+    for (j = 0; j < n; j++) {
+        fprintf(stderr, " %g", v[j]);
     }
     fprintf(stderr, "\n");
+    return 1;
 }
 
 int MagSetWindowTransform(Window w, const float *transform)
 {
-    int i = find_magnifier(w);
-
-    if (i < 0) {
-        return 0;
-    }
-    memcpy(magnifiers[i].transform, transform, sizeof magnifiers[i].transform);
-    print_matrix("MagSetWindowTransform", transform, 9);
-    return 1;
+    return keep_matrix(w, "MagSetWindowTransform", transform, 0);
 }
 
 int MagSetColorEffect(Window w, const float *effect)
 {
-    int i = find_magnifier(w);
-
-    if (i < 0) {
-        return 0;
-    }
-    memcpy(magnifiers[i].effect, effect, sizeof magnifiers[i].effect);
-    print_matrix("MagSetColorEffect", effect, 25);
-    return 1;
+    return keep_matrix(w, "MagSetColorEffect", effect, 1);
 }
