@@ -35,11 +35,17 @@ static Display *dpy(void)
     return display;
 }
 
+/* X has no empty windows, so a size of zero becomes one pixel. */
+static unsigned int x_size(int n)
+{
+    return n > 0 ? n : 1;
+}
+
 static int find_magnifier(Window w)
 {
     int i;
     for (i = 0; i < nmagnifiers; i++) {
-        if (w && magnifiers[i].window == w) {
+        if (magnifiers[i].window == w) {
             return i;
         }
     }
@@ -119,10 +125,8 @@ Window CreateWindowEx(int exstyle, const char *cls, const char *title, int style
         return 0;
     }
     screen = DefaultScreen(display);
-    /* X has no empty windows, so a size of zero becomes one pixel. */
-    w = XCreateSimpleWindow(display, parent, x, y, width > 0 ? width : 1,
-                            height > 0 ? height : 1, 0, BlackPixel(display, screen),
-                            BlackPixel(display, screen));
+    w = XCreateSimpleWindow(display, parent, x, y, x_size(width), x_size(height), 0,
+                            BlackPixel(display, screen), BlackPixel(display, screen));
     XMapWindow(display, w);
     XFlush(display);
     magnifiers[nmagnifiers].window = w;
@@ -148,7 +152,7 @@ int MoveWindow(Window w, int x, int y, int width, int height, int repaint)
     if (find_magnifier(w) < 0) {
         return 0;
     }
-    XMoveResizeWindow(display, w, x, y, width > 0 ? width : 1, height > 0 ? height : 1);
+    XMoveResizeWindow(display, w, x, y, x_size(width), x_size(height));
     XFlush(display);
     return 1;
 }
