@@ -139,9 +139,8 @@ namespace ColorDemagnifier{
 				visions.Add(item);
 			}
 			vision.DropDownItems.AddRange(visions.ToArray());
-			// The second filter is picked by index, so the VisionModel order decides the default;
-			// fewer than two types would throw here.
-			vision.DropDownItems[1].PerformClick(); // second option is default
+			// The default filter is picked by index, so the VisionModel order decides it.
+			vision.DropDownItems[VisionModel.DefaultType].PerformClick(); // default
 		//</vision>
 			
 			//<options>
