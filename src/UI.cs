@@ -228,10 +228,10 @@ namespace ColorDemagnifier{
 	class MenuItemGroup {
 		public ToolStripMenuItem Choice;
 		List<ToolStripMenuItem> group;
-		EventHandler l;
+		EventHandler choiceChanged;
 		public event EventHandler ChoiceChanged {
-			add { l += value; }
-			remove { l -= value; }
+			add { choiceChanged += value; }
+			remove { choiceChanged -= value; }
 		}
 		
 		public MenuItemGroup(params ToolStripMenuItem[] args) {
@@ -266,7 +266,7 @@ namespace ColorDemagnifier{
 				// still see it, and the item shows a dot instead of a tick.
 				Choice.CheckState = CheckState.Indeterminate;
 			}
-			if (l != null) l(this, EventArgs.Empty);
+			if (choiceChanged != null) choiceChanged(this, EventArgs.Empty);
 		}
 	}
 }
