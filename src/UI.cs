@@ -177,7 +177,7 @@ namespace ColorDemagnifier{
 		
 		void openHelpInWebBrowser(object sender, EventArgs e) {
 			String helpFilePath = Path.Combine(Application.StartupPath, "doc", "index.html"); 
-			try { Process.Start(@helpFilePath); }
+			try { Process.Start(helpFilePath); }
 			catch (Exception ex) {
 				MessageBox.Show(ex.Message, 
 				                string.Format(@"{0} Help", aboutbox.AssemblyTitle),
